@@ -1,0 +1,14 @@
+using System.Threading.Tasks;
+using WelroTor.Model;
+
+namespace WelroTor
+{
+    /// <summary>
+    /// iOS calendar service; isOncalendar checks by event id.
+    /// </summary>
+    public interface ICalendarIOS
+    {
+        Task<bool> CreateCalendar(Event pru);
+        bool isOncalendar(string eventid);
+    }
+}

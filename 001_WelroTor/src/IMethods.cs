@@ -1,0 +1,11 @@
+namespace WelroTor
+{
+    /// <summary>
+    /// Platform hook for closing the app.
+    /// </summary>
+    public interface IMethods
+    {
+        void CloseApplication();
+    }
+
+}

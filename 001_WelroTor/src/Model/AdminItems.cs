@@ -1,0 +1,7 @@
+namespace WelroTor.Model
+{
+    public class AdminItems
+    {
+        public AdminItems() { }
+    }
+}

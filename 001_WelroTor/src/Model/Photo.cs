@@ -1,0 +1,16 @@
+using SQLiteNetExtensions.Attributes;
+
+namespace WelroTor.Model
+{
+    /// <summary>
+    /// Photo mapped from the "Photos" Parse class, with its URL in the "Photo" field.
+    /// </summary>
+    [ParseClass(Name = "Photos")]
+    public class Photo
+    {
+        [ParseProperty(Name = "Photo")]
+        public string Url { get; set; }
+
+    }
+
+}

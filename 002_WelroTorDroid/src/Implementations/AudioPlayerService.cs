@@ -1,0 +1,28 @@
+using Android.App;
+using Android.Media;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using WelroTor.Droid;
+using WelroTor.Droid.Implementations;
+using WelroTor.Services;
+using Xamarin.Forms;
+
+[assembly: Dependency(typeof(AudioPlayerService))]
+namespace WelroTor.Droid.Implementations
+{
+    public class AudioPlayerService : IAudioPlayerService
+    {
+        MediaPlayer _mediaPlayer;
+
+        public bool PlayBeep()
+        {
+            // Each call creates a new player and replaces the field, so earlier players are no
+            // longer referenced here.
+            _mediaPlayer = MediaPlayer.Create(Application.Context, Resource.Raw.beep);
+            _mediaPlayer.Start();
+            return true;
+        }
+    }
+}
