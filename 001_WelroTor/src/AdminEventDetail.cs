@@ -1,6 +1,4 @@
-using WelroTor.View.Calendar;
 using WelroTor.View.CommentView;
-using WelroTor.View.RateView;
 using Rg.Plugins.Popup.Pages;
 using System;
 using System.Linq;

@@ -22,7 +22,7 @@ namespace WelroTor
         /// </summary>
         Task<List<Pictures>> GetMedia(int skipped, bool resto);
         Task<List<Media>> GetMediaUrl(int skipped, bool resto);
-        Task<List<model.Picture.File>> Getfiles(string hostedEventId);
+        Task<List<File>> Getfiles(string hostedEventId);
         Task<EventRateCountList> GetEventRateCount(Event evento);
         Task<List<UserToken>> GetUsersLeftForRating(string itemId);
         Task<List<ItemUserRating>> GetUserRatings(string token);

@@ -18,7 +18,7 @@ namespace WelroTor
 			if (Source == null)
 				return null;
 
-			return ImageSource.FromResource(Source, null);
+			return ImageSource.FromResource(Source, typeof(ImageResourceExtension).Assembly);
 		}
 	}
 }

@@ -1,10 +1,8 @@
 using WelroTor.Services;
 using System;
-using PushNotificationPlugin.Abstractions;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using PushNotificationPlugin;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Connectivity.Abstractions;

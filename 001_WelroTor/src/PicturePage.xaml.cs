@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Plugin.Connectivity;
+using WelroTor.Model;
 using Plugin.Connectivity.Abstractions;
 using System.Collections.Generic;
 using System.Threading.Tasks;

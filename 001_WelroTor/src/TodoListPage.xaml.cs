@@ -2,7 +2,6 @@ using WelroTor.Services;
 using WelroTor;
 using GalaSoft.MvvmLight.Command;
 using Plugin.Connectivity;
-using SQLiteNetExtensions.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

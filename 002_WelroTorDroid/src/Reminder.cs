@@ -4,18 +4,13 @@ using Xamarin.Forms;
 using Java.Util;
 using Android.Content;
 using Android.Provider;
-using Android.Util;
-using Plugin.CurrentActivity;
-using Java.Lang;
 using Android.OS;
 using Xamarin.Forms.Platform.Android;
-using Android.Icu.Text;
 using static Android.Provider.CalendarContract;
 using TimeZone = Java.Util.TimeZone;
 using WelroTor;
 using WelroTor.Droid;
 using Android.Net;
-using Android.Nfc;
 using XPermissions = Plugin.Permissions.CrossPermissions;
 using XAbstraction = Plugin.Permissions.Abstractions;
 using Plugin.Permissions.Abstractions;
@@ -35,7 +30,7 @@ namespace WelroTor.Droid
 
         public static Reminder Default => todoServiceInstance;
 
-        async Task<bool> ICalendarDroid.CreateCalendar(WelroTor.Event pru)
+        async Task<bool> ICalendarDroid.CreateCalendar(global::WelroTor.Event pru)
         {
             ContentValues eventvalue = new ContentValues();
             eventvalue.Put("calendar_id", calId);

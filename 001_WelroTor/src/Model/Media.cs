@@ -1,6 +1,5 @@
 using System;
 using SQLite;
-using SQLiteNetExtensions.Attributes;
 using Octane.Xamarin.Forms.VideoPlayer;
 
 namespace WelroTor.Model

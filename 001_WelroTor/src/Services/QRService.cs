@@ -8,7 +8,6 @@ using Xamarin.Forms;
 
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
-using WelroTor.View.Popups;
 
 namespace WelroTor.Services
 {

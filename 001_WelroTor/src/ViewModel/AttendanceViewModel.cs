@@ -1,7 +1,6 @@
 using WelroTor.Model;
 using WelroTor.View.AdminView;
 using GalaSoft.MvvmLight.Command;
-using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -10,7 +10,6 @@ using System.IO;
 using Android.App;
 using Android.Graphics;
 using Android.Media;
-using Java.Net;
 using Xamarin.Forms;
 using System.Net;
 using WelroTor.DownLoadPhoto.Interface;

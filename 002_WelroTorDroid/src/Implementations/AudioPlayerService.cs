@@ -1,9 +1,6 @@
 using Android.App;
 using Android.Media;
 using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using WelroTor.Droid;
 using WelroTor.Droid.Implementations;
 using WelroTor.Services;
@@ -20,7 +17,7 @@ namespace WelroTor.Droid.Implementations
         {
             // Each call creates a new player and replaces the field, so earlier players are no
             // longer referenced here.
-            _mediaPlayer = MediaPlayer.Create(Application.Context, Resource.Raw.beep);
+            _mediaPlayer = MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.beep);
             _mediaPlayer.Start();
             return true;
         }

@@ -1,4 +1,4 @@
-using WelroTor.Infra;
+using WelroTor.Insfratructure;
 using WelroTor.Utils;
 using WelroTor.ViewModel;
 using Rg.Plugins.Popup.Services;

@@ -1,4 +1,3 @@
-using SQLiteNetExtensions.Attributes;
 
 namespace WelroTor.Model
 {
@@ -6,7 +5,7 @@ namespace WelroTor.Model
     /// Photo mapped from the "Photos" Parse class, with its URL in the "Photo" field.
     /// </summary>
     [ParseClass(Name = "Photos")]
-    public class Photo
+    public class Pictures
     {
         [ParseProperty(Name = "Photo")]
         public string Url { get; set; }
