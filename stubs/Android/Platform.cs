@@ -57,7 +57,7 @@ namespace Xamarin.Forms.Platform.Android
             Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(input)));
         public Color GetNamedColor(string name) => Color.Default;
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
         public void OpenUriAction(Uri uri) => Stubs.Phone.Show("Abrir: " + uri);
         public void QuitApplication() => global::Android.OS.Process.KillProcess(global::Android.OS.Process.MyPid());
         // No screen draws here, so native views take no room.
@@ -88,6 +88,19 @@ namespace Xamarin.Forms.Platform.Android
             protected override void EnableTimer() { }
             protected override void DisableTimer() { }
         }
+    }
+
+    // The app's private storage (the image cache of UriImageSource) in the device's data folder.
+    class AppStore : IIsolatedStorageFile
+    {
+        static string Full(string path) => Path.Combine(Stubs.Phone.DataFolder, "store", path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     class ScreenInfo : DeviceInfo

@@ -51,7 +51,7 @@ namespace WelroTor.Services
             // attended, without another server save.
             var attendance = WelroTor.EventDatabase.GetFirst<Attendance>((att) => att.TodoItemId.Equals(codeEvent?.ID));
             var Name = Application.Current.Properties["UserName"].ToString();
-            Console.WriteLine(codeEvent?.Name, attendance?.TodoItemId, Name);
+            Console.WriteLine($"{codeEvent?.Name} {attendance?.TodoItemId} {Name}");
             if (attendance != null)
             {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
