@@ -46,7 +46,7 @@ namespace Stubs
             return done.Task;
         }
 
-        // The screen text once it has stayed the same for 0.7 s with no request in flight and, unless an alert
+        // The screen text once it has stayed the same for 1.1 s (the loading page waits 1 s) with no request in flight and, unless an alert
         // waits for the user, no progress shown (at most 20 s).
         public async Task<string> Settle()
         {
@@ -57,7 +57,7 @@ namespace Stubs
             {
                 var text = await OnMain(Render);
                 if (text != last || busy && Forms.PendingAlert == null || Interlocked.Read(ref requests) > 0) { last = text; since = clock.Elapsed; }
-                if (clock.Elapsed - since > TimeSpan.FromMilliseconds(700) || clock.Elapsed.TotalSeconds > 20) return text;
+                if (clock.Elapsed - since > TimeSpan.FromMilliseconds(1100) || clock.Elapsed.TotalSeconds > 20) return text;
                 await Task.Delay(100);
             }
         }
