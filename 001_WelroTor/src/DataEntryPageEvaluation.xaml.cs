@@ -297,8 +297,7 @@ namespace WelroTor
 			if (Application.Current.Properties.ContainsKey(id))
 			{
 				ParseConfiguration.Values.TryGetValue(Constants.ratingsConfigKey, out object trials);
-				// This assumes the value under the session ID is an int; save writes the rate here
-				// before writing the count, so the count written last is what this reads.
+				// This assumes the value under the session ID is an int: the count that save writes.
 				if ((int)Application.Current.Properties[id] >= GetTrials())
 				{
 					return false;
@@ -363,7 +362,6 @@ namespace WelroTor
 			{
 
 				await TodoManager.SaveEventUserRating(SelectedStar.UserRating);
-				Application.Current.Properties[Evento.ID] = SelectedStar.UserRating.Rate;
 			}
 			EventDatabase.Save(SelectedStar.UserRating);
 			// The change count goes up by one after every save, whether the record was new or

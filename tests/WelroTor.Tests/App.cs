@@ -58,11 +58,11 @@ public static class App
 
     public static Task<string> Tap(string text) => Do("tap " + Number(text));
 
-    // The number of the first control on the screen whose line holds the text.
-    public static string Number(string text)
+    // The number of the nth control on the screen whose line holds the text.
+    public static string Number(string text, int nth = 1)
     {
-        var match = Regex.Match(Text, @"^\[(\d+)\][^\n]*" + Regex.Escape(text), RegexOptions.Multiline);
-        Assert.True(match.Success, $"no «{text}» on the screen:\n{Text}");
+        var match = Regex.Matches(Text, @"^\[(\d+)\][^\n]*" + Regex.Escape(text), RegexOptions.Multiline).ElementAtOrDefault(nth - 1);
+        Assert.True(match != null, $"no «{text}» on the screen:\n{Text}");
         return match.Groups[1].Value;
     }
 }
