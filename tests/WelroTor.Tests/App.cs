@@ -27,7 +27,7 @@ public static class App
     public static async Task<UserToken> SignInNew(bool admin = false)
     {
         var demo = (await Storage.GetUserToken("ASIST01"))[0];
-        var user = new UserToken { Token = "T" + Guid.NewGuid().ToString("N"), Name = "Prueba", Role = "asistente", Admin = admin, HostedEventId = demo.HostedEventId };
+        var user = new UserToken { Token = "T" + Guid.NewGuid().ToString("N"), Name = "Prueba " + Guid.NewGuid().ToString("N").Substring(0, 6), Role = "asistente", Admin = admin, HostedEventId = demo.HostedEventId };
         user.ID = await Storage.Save(user);
         await SignIn(user.Token);
         return user;
@@ -41,6 +41,9 @@ public static class App
             Forms.Answer(alert.Buttons.Last());
         while (PopupNavigation.Instance.PopupStack.Count > 0)
             await Do("back");
+        // The app of the last start ends as its process would: its pages hear no more messages.
+        if (Application.Current is WelroTor.WelroTor last)
+            MessagingCenter.Unsubscribe<WelroTor.WelroTor, string>(last, "action");
         if (signedOut)
             System.IO.File.Delete(Path.Combine(Stubs.Phone.DataFolder, "properties.xml"));
         await Task.Run(() => Android.App.Activity.Launch(typeof(WelroTor.Droid.MainActivity).Assembly));

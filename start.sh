@@ -1,0 +1,9 @@
+#!/usr/bin/env bash
+# Starts PostgreSQL and Parse Server (if not running) and the push stand-in, loads the demo seed, then starts
+# the app on the device console; the device keeps its data in the folder given (default: device).
+set -e
+cd "$(dirname "$0")"
+bash server/start.sh
+curl -s -o /dev/null http://127.0.0.1:1338/ || { node stubs/push/server.js & sleep 1; }
+node server/seed.js
+dotnet run --project stubs/Launcher -- "${1:-device}"
