@@ -27,6 +27,16 @@ public class ParseStorageTests
     }
 
     [Fact]
+    public async Task RefreshedEventsAreTheHostedEventsAndStayOnThePhone()
+    {
+        await App.Start();
+        var hosted = (await storage.GetUserToken("ASIST01"))[0].HostedEventId;
+        var events = await storage.RefreshDataAsync(hosted);
+        Assert.NotEmpty(events);
+        Assert.All(events, e => Assert.Equal((hosted, e.Name), (e.HostedEventId, WelroTor.WelroTor.EventDatabase.GetFirst<Event>(l => l.ID == e.ID)?.Name)));
+    }
+
+    [Fact]
     public async Task RatingIsCreatedThenUpdatedUnderItsId()
     {
         var rating = new ItemUserRating { ItemId = "item" + run, UserID = "user" + run, Rate = 2, Rated = true };
