@@ -4,6 +4,6 @@
 set -e
 cd "$(dirname "$0")"
 bash server/start.sh
-curl -s -o /dev/null http://127.0.0.1:1338/ || { node stubs/push/server.js & sleep 1; }
+curl -s -o /dev/null http://127.0.0.1:1338/ || { setsid nohup node stubs/push/server.js >> server/.data/push.log 2>&1 < /dev/null & sleep 1; }
 node server/seed.js
 dotnet run --project stubs/Launcher -- "${1:-device}"
