@@ -9,8 +9,6 @@ using WelroTor;
 // Jobs 13 to 16: the admin tab.
 public class AdminTests
 {
-    static Event EventByName(string name) => WelroTor.WelroTor.EventDatabase.GetFirst<Event>(e => e.Name == name);
-
     [Fact]
     public async Task RatingResultsThenUsersLeftSearchedAndRemindedByPush()
     {
@@ -18,7 +16,7 @@ public class AdminTests
         await App.Do("tab 7");
         await App.Tap("Calificaciones");
         await App.Tap("Panel de innovación");
-        var counts = await App.Storage.GetEventRateCount(EventByName("Panel de innovación"));
+        var counts = await App.Storage.GetEventRateCount(App.EventByName("Panel de innovación"));
         Assert.Contains($"{counts.TotalRates.TotalRates} / {counts.TotalRates.TotalUsers}", App.Text);
         Assert.Contains($"4 estrellas · {counts.Rates[3].Count} calificaciones", App.Text);
 
@@ -45,7 +43,7 @@ public class AdminTests
     public async Task CommentsReportByEventWithSearchThenAppAndOthers()
     {
         var admin = await App.SignInNew(admin: true);
-        var evento = EventByName("Conferencia magistral");
+        var evento = App.EventByName("Conferencia magistral");
         var content = "Muy clara " + Guid.NewGuid();
         await App.Storage.Save(new Comment { EventId = evento.ID, Content = content, Subject = "evento", HostedEventId = admin.HostedEventId });
         await App.Do("tab 7");
@@ -81,7 +79,7 @@ public class AdminTests
         Assert.Contains("!! ¡Registrado!", await App.Tap("Registrar"));
         await App.Do("answer OK");
         var saved = await App.Storage.GetAll<Attendance>(filters: new Dictionary<string, object> { { "UserId", admin.ID } });
-        Assert.Equal(EventByName("Registro y bienvenida").ID, Assert.Single(saved).TodoItemId);
+        Assert.Equal(App.EventByName("Registro y bienvenida").ID, Assert.Single(saved).TodoItemId);
         await App.Do("back");
         await App.Do("back");
         await PickRegistro();

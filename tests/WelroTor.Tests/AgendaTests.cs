@@ -37,20 +37,18 @@ public class AgendaTests
         Assert.DoesNotContain("Panel de innovación", App.Text);
         Assert.DoesNotContain("Asistencia ✓", App.Text);
 
-        var evento = EventByName("Clausura");
+        var evento = App.EventByName("Clausura");
         await App.Storage.Save(new Attendance { UserId = user.ID, TodoItemId = evento.ID, HostedEventId = user.HostedEventId, AttendanceDate = DateTime.Now });
         var text = await App.Do("refresh " + App.Number("lista"));
         Assert.Matches("Clausura · Asistencia ✓", text);
         Assert.DoesNotMatch("Conferencia magistral · Asistencia", text);
     }
 
-    static Event EventByName(string name) => WelroTor.WelroTor.EventDatabase.GetFirst<Event>(e => e.Name == name);
-
     [Fact]
     public async Task DetailShowsTheSpanishDateAddsToTheCalendarOnceAndSendsAQuestion()
     {
         await App.SignInNew();
-        var evento = EventByName("Conferencia magistral");
+        var evento = App.EventByName("Conferencia magistral");
         var text = await App.Tap("Conferencia magistral");
         var day = new[] { "Domingo", "Lunes", "Martes", "Miercoles", "Jueves", "Viernes", "Sabado" }[(int)evento.Date.DayOfWeek];
         Assert.Contains($"{day} {(evento.Date.Day == 1 ? "1 ero" : evento.Date.Day.ToString())} de ", text);

@@ -57,6 +57,9 @@ public static class App
         return await Tap("INICIAR");
     }
 
+    // An event as the phone keeps it.
+    public static Event EventByName(string name) => WelroTor.WelroTor.EventDatabase.GetFirst<Event>(e => e.Name == name);
+
     public static async Task<string> Do(string command) => Text = await Screen.Do(command);
 
     public static Task<string> Tap(string text) => Do("tap " + Number(text));

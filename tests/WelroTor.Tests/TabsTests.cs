@@ -18,13 +18,13 @@ public class TabsTests
         await App.Tap("Panel de innovación");
         Assert.Contains("!! ¿Está seguro de su evaluación?", await App.Do("tap " + App.Number("toque: ☆", 4)));
         Assert.Matches("Panel de innovación · Evaluado ★", await App.Do("answer Si"));
-        var evento = WelroTor.WelroTor.EventDatabase.GetFirst<Event>(e => e.Name == "Panel de innovación");
+        var evento = App.EventByName("Panel de innovación");
         Assert.Equal(4, Assert.Single(await App.Storage.GetItemUserRating(user.ID, evento.ID)).Rate);
 
         await App.Tap("Recorrido opcional");
         await App.Tap("No asistí");
         await App.Do("answer Si");
-        var declined = WelroTor.WelroTor.EventDatabase.GetFirst<Event>(e => e.Name == "Recorrido opcional");
+        var declined = App.EventByName("Recorrido opcional");
         Assert.Equal(-1, Assert.Single(await App.Storage.GetItemUserRating(user.ID, declined.ID)).Rate);
 
         foreach (var star in new[] { 5, 3 })
