@@ -1,4 +1,5 @@
 // Wipes the app's classes and loads the demo data, dated from the day it runs: node server/seed.js
+// With --if-empty it does nothing when the database already holds a hosted event.
 const zlib = require('zlib');
 const cfg = require('./config.json');
 const url = (process.env.WELROTOR_PARSE_URL || cfg.serverURL).replace(/\/$/, '');
@@ -30,6 +31,8 @@ function png(w, h, [r, g, b]) {
 const image = (name, i) => upload(name, png(64, 48, [60 + i * 40 % 190, 120, 200 - i * 30 % 150]), 'image/png');
 
 async function main() {
+    if (process.argv.includes('--if-empty') && (await call('GET', '/classes/HostedEvent?limit=1')).results.length)
+        return console.log(`Kept the data of ${url} (node server/seed.js reloads the demo)`);
     for (const { className } of (await call('GET', '/schemas')).results)
         if (!className.startsWith('_')) {
             await call('DELETE', '/purge/' + className);
@@ -67,7 +70,7 @@ async function main() {
         AttendanceDate: date(inH(-1)), HostedEventId: hosted })));
     await add('Comment', [{ UserId: users[2], Subject: 'Aplicación', ForExponent: false, EventId: '', Content: 'Muy útil la agenda.', HostedEventId: hosted },
         { UserId: users[3], Subject: 'Otro', ForExponent: false, EventId: '', Content: 'Falta señalización a la Sala B.', HostedEventId: hosted },
-        { UserId: users[2], Subject: 'evento', ForExponent: true, EventId: events[4], Content: '¿Habrá presentación descargable?', HostedEventId: hosted }]);
+        { UserId: users[2], Subject: 'evento', ForExponent: true, EventId: events[1], Content: '¿Habrá presentación descargable?', HostedEventId: hosted }]);
     const program = await upload('programa.txt', 'Programa de la Convención WelroTor\n', 'text/plain');
     const map = await image('mapa.png', 1);
     await add('File', [{ Name: 'Programa', FileUrl: program.url, HostedEventId: hosted }, { Name: 'Mapa de salas', FileUrl: map.url, HostedEventId: hosted }]);

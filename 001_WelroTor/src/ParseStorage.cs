@@ -143,6 +143,8 @@ namespace WelroTor
         public async Task<List<Event>> RefreshDataAsync(string hostedEventId)
         {
             var events = await Query<Event>(ByHostedEvent<Event>(hostedEventId), order: "Date");
+            if (events != null)
+                EventDatabase.DeleteAll<Event>();
             events?.ForEach(EventDatabase.Save);
             return events;
         }

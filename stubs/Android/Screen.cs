@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using GoogleVisionBarCodeScanner;
+using Octane.Xamarin.Forms.VideoPlayer;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -122,6 +123,9 @@ namespace Stubs
                 case ActivityIndicator a when a.IsRunning: busy = true; o.AppendLine("(cargando…)"); break;
                 case ProgressBar p: busy |= p.Progress > 0 && p.Progress < 1; o.AppendLine($"progreso {p.Progress:P0}"); break;
                 case CameraView _: o.AppendLine("[cámara]"); break;
+                case Image i when i.Source != null: o.AppendLine("imagen: " + Name(i.Source) + Size(i)); break;
+                case VideoPlayer p when p.Source != null:
+                    o.AppendLine("vídeo: " + (p.Source is UriVideoSource u ? Path.GetFileName(u.Uri?.LocalPath) : ((FileVideoSource)p.Source).File) + Size(p)); break;
                 case ListView l: Rows(l); break;
                 default:
                     var children = ((IElementController)e).LogicalChildren.AsEnumerable();
@@ -151,6 +155,8 @@ namespace Stubs
         static string Hint(string placeholder) => string.IsNullOrEmpty(placeholder) ? "" : $" \"{placeholder}\"";
 
         static string Text(Label l) => (l.Text ?? l.FormattedText?.ToString() ?? "").Replace("\n", " / ");
+
+        static string Size(VisualElement v) => v.WidthRequest >= 0 && v.HeightRequest >= 0 ? $" {v.WidthRequest}×{v.HeightRequest}" : "";
 
         static string Name(ImageSource s) => s is FileImageSource f ? f.File : s is UriImageSource u ? Path.GetFileName(u.Uri?.LocalPath) : "imagen";
 

@@ -8,7 +8,13 @@ namespace Stubs
 {
     public static class Phone
     {
-        public static bool IsConnected = true;
+        // Kept in the data folder, as a phone keeps airplane mode from one start to the next.
+        static string AirplaneMode => Path.Combine(DataFolder, "airplane-mode");
+        public static bool IsConnected
+        {
+            get => !File.Exists(AirplaneMode);
+            set { Directory.CreateDirectory(DataFolder); if (value) File.Delete(AirplaneMode); else File.WriteAllText(AirplaneMode, ""); }
+        }
         public static string NextPhoto;
         public static event Action<string> Scanned;
         public static void Scan(string code) => Scanned?.Invoke(code);

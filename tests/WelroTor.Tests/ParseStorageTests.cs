@@ -34,6 +34,13 @@ public class ParseStorageTests
         var events = await storage.RefreshDataAsync(hosted);
         Assert.NotEmpty(events);
         Assert.All(events, e => Assert.Equal((hosted, e.Name), (e.HostedEventId, WelroTor.WelroTor.EventDatabase.GetFirst<Event>(l => l.ID == e.ID)?.Name)));
+        var gone = new Event { Name = "Cancelado " + run, HostedEventId = hosted };
+        gone.ID = await storage.Save(gone);
+        await storage.RefreshDataAsync(hosted);
+        Assert.NotNull(App.EventByName(gone.Name));
+        await storage.DeleteTodoItemAsync(gone);
+        Assert.Equal(events.Count, (await storage.RefreshDataAsync(hosted)).Count);
+        Assert.Null(App.EventByName(gone.Name));
     }
 
     [Fact]

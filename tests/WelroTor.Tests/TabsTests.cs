@@ -56,7 +56,8 @@ public class TabsTests
         await App.Do("tab 4");
         await App.Tap("Inauguración");
         await App.Do("tap " + App.Number("› "));
-        Assert.Contains("botón: Pantalla completa", App.Text);
+        Assert.Matches(@"imagen: \S+\.png 400×300", App.Text);
+        Assert.Contains(".png 1000×1000", await App.Tap("Pantalla completa"));
         await App.Tap("Descargar");
         Assert.Contains("!! Descarga completada", await App.Do("answer Si"));
         Assert.NotEmpty(Directory.GetFiles(Path.Combine(Stubs.Phone.DataFolder, "sdcard", "Pictures"), "*.png", SearchOption.AllDirectories));
