@@ -55,7 +55,7 @@ public class TabsTests
         await App.SignInNew();
         await App.Do("tab 4");
         await App.Tap("Inauguración");
-        await App.Do("tap " + App.Number("› "));
+        await App.Tap(".png · ");
         Assert.Matches(@"imagen: \S+\.png 400×300", App.Text);
         Assert.Contains(".png 1000×1000", await App.Tap("Pantalla completa"));
         await App.Tap("Descargar");
