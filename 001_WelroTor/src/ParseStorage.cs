@@ -144,8 +144,10 @@ namespace WelroTor
         {
             var events = await Query<Event>(ByHostedEvent<Event>(hostedEventId), order: "Date");
             if (events != null)
+            {
                 EventDatabase.DeleteAll<Event>();
-            events?.ForEach(EventDatabase.Save);
+                events.ForEach(EventDatabase.Save);
+            }
             return events;
         }
 
