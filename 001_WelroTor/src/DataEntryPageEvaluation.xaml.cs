@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using System.Threading;
 using System.Threading.Tasks;
@@ -176,11 +177,11 @@ namespace WelroTor
 						ListUsertoken = list;
 					}
 					// The first call leaves ListUsertoken unset only when it returned no items, so
-					// this second call reads index 0 of a list that may be empty.
+					// this second call may find none either.
 					if (ListUsertoken == null)
 					{
 						var ListUsertokens = await TodoManager.GetItemUserRating(Token.ID, Evento.ID);
-						ListUsertoken = ListUsertokens?[0];
+						ListUsertoken = ListUsertokens?.FirstOrDefault();
 					}
 					if (ListUsertoken != null)
 					{
@@ -195,9 +196,12 @@ namespace WelroTor
 							// OnBackButtonPressed.
 							if ((starvalue > 0) && Evento.EnableStars&&(date >= Evento.Date))
 							{ 
-								setstarsVisible(true);
-								selectStar(starvalue);
-								isRated = true;
+								Device.BeginInvokeOnMainThread(() =>
+								{
+									setstarsVisible(true);
+									selectStar(starvalue);
+									isRated = true;
+								});
 							}
 							else
 							{
@@ -217,15 +221,18 @@ namespace WelroTor
 
 								}
 								else { 
-									setstarsVisible(false);
+									Device.BeginInvokeOnMainThread(() => setstarsVisible(false));
 								}
 							}
 						}
 					}
 					else
 					{
-						newUserRating();
-						setstarsVisible(true);
+						Device.BeginInvokeOnMainThread(() =>
+						{
+							newUserRating();
+							setstarsVisible(true);
+						});
 					}
 
 				}

@@ -22,8 +22,8 @@ namespace WelroTor
         public ObservableCollection<Media> pList = new ObservableCollection<Media>();
 
         /// <summary>
-        /// The page subscribes to this downloader's completion event in its constructor and never
-        /// unsubscribes, so each page built adds one more handler.
+        /// The page hears this shared downloader's completion only while it is shown, so one
+        /// download shows one alert.
         /// </summary>
         readonly IDownloader downloader = DependencyService.Get<IDownloader>();
         INetworkConnection networkConnection;
@@ -39,7 +39,6 @@ namespace WelroTor
             Title = "Media";
             skip = 0;
             resto = false;
-            downloader.OnFileDownloaded += OnFileDownloaded;
 
             networkConnection = DependencyService.Get<INetworkConnection>();
             networkConnection.CheckNetworkConnection();
@@ -125,9 +124,16 @@ namespace WelroTor
         {
             await QRService.OnQRClicked(this);
         }
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            downloader.OnFileDownloaded -= OnFileDownloaded;
+        }
+
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            downloader.OnFileDownloaded += OnFileDownloaded;
             networkStatus = networkConnection.IsConnected;
 
             if (networkStatus)

@@ -110,7 +110,7 @@ namespace WelroTor
             if (IsNetworkAvailable())
             {
                 List<File> files = await TodoManager.Getfiles();
-                listView.ItemsSource = files;
+                listView.ItemsSource = files ?? Data.myFiles;
                 // The cache is replaced only by a non-null result, so it keeps the previous list.
                 if (files != null)
                 {

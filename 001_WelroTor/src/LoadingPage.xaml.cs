@@ -34,9 +34,8 @@ namespace WelroTor
             // replaced whenever loading finishes.
             loadData(Usertoken);
 
-            // Only when offline and the logo URL is null or empty, so this branch can only assign
-            // a null or empty source.
-            if(!Plugin.Connectivity.CrossConnectivity.Current.IsConnected && string.IsNullOrEmpty(hostedEvent.LogoUrl))
+            // Only when offline and a logo URL is stored.
+            if(!Plugin.Connectivity.CrossConnectivity.Current.IsConnected && !string.IsNullOrEmpty(hostedEvent.LogoUrl))
             {
                 event_image.Source = hostedEvent.LogoUrl;
             }
@@ -171,6 +170,7 @@ namespace WelroTor
                 }
                 catch (Exception)
                 {
+                    Recargar.IsVisible = true;
                 }
 
             }

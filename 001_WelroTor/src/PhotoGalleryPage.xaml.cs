@@ -97,8 +97,12 @@ namespace WelroTor
         {
             try
             {
-                // Any failure is swallowed and Categories keeps its previous value.
-                Categories = await TodoManager.GetAll<Model.PhotoGroup>(1000,hostedEventId);
+                // A failed fetch (null) keeps the previous Categories and tells the user.
+                var groups = await TodoManager.GetAll<Model.PhotoGroup>(1000,hostedEventId);
+                if (groups == null)
+                    await DisplayAlert("Error", "No se pudieron cargar las fotos, intente de nuevo mas tarde", "OK");
+                else
+                    Categories = groups;
             }
             catch (Exception)
             {

@@ -13,7 +13,7 @@ namespace WelroTor
     public partial class PicturePage : ContentPage
     {
         /// <summary>
-        /// Holds every loaded picture and grows as pages are added by scrolling.
+        /// Holds every loaded picture and grows, as a copy, as pages are added by scrolling.
         /// </summary>
         List<Pictures> List = new List<Pictures>();
         List<Pictures> ListSee = new List<Pictures>();
@@ -96,8 +96,8 @@ namespace WelroTor
                     if (Data.myPictures != null)
                     {
                         ListSee = Data.myPictures;
-                        // Each time this runs another handler is attached, so one item can trigger
-                        // paging more than once.
+                        // The handler is detached first, so it stays attached once however often this runs.
+                        listview.ItemAppearing -= OnItemAppearing;
                         listview.ItemAppearing += OnItemAppearing;
                         List = ListSee;
                         listview.ItemsSource = List;
@@ -131,6 +131,7 @@ namespace WelroTor
                 {
                     await DisplayAlert("Warning", "Las fotos aun se estan cargando favor esperar unos segundos", "OK");
                 }
+                listview.ItemAppearing -= OnItemAppearing;
                 listview.ItemAppearing += OnItemAppearing;
 
                 List = ListSee;
@@ -173,6 +174,9 @@ namespace WelroTor
 
                         if (response != null && response.Count > 0)
                         {
+                            // A new list, so the pictures cached in Data keep only the first page
+                            // that a later visit pages on from again.
+                            List = new List<Pictures>(List);
                             List.AddRange(response);
                             // Setting ItemsSource to null first makes the ListView pick up items
                             // appended to the same list.

@@ -105,8 +105,8 @@ namespace WelroTor
 
             InitializeComponent();
             // A refresh runs whenever the app sends "action". This constructor sets no token and
-            // starts no initial load.
-            MessagingCenter.Subscribe<WelroTor, string>((WelroTor)Application.Current, "action", (sender, value) => {
+            // starts no initial load; without a token, ReloadData loads nothing.
+            MessagingCenter.Subscribe<WelroTor, string>(this, "action", (sender, value) => {
                 RefreshCommand.Execute(null);
             });
 
@@ -123,7 +123,9 @@ namespace WelroTor
             // The first load skips CheckConnection, so opening the page shows no "Aviso" prompt.
             // ReloadData still shows its own alert when offline.
             StartPage.Execute(null);
-            MessagingCenter.Subscribe<WelroTor, string>((WelroTor)Application.Current, "action", (sender, value) => {
+            // The page itself subscribes, so the messaging center holds it only weakly and a
+            // closed page is not kept alive by its subscription.
+            MessagingCenter.Subscribe<WelroTor, string>(this, "action", (sender, value) => {
                 RefreshCommand.Execute(null);
             });
 
@@ -135,6 +137,8 @@ namespace WelroTor
         /// <returns>Devuelve la lista de eventos</returns>
         async Task ReloadData()
         {
+            if (Token == null)
+                return;
             networkStatus = CrossConnectivity.Current.IsConnected;
 
 

@@ -58,6 +58,9 @@ namespace WelroTor.Droid
                 return false;
             }
 
+            // A provider that refuses the row gives no URI, and so no event to remind of.
+            if (eventUri == null)
+                return false;
             // The inserted row's URI ends in the new event id, which the reminder row must
             // reference.
             long eventId = long.Parse(eventUri.LastPathSegment);
@@ -106,8 +109,8 @@ namespace WelroTor.Droid
                     CalIds[i] = cursor.GetInt(0);
                     deleted[i] = cursor.GetInt(1);
 
-                    // Returns before the cursor is closed when a live match is found.
-                    if (CalIds[i].ToString() == eventid && deleted[i] == 0) { return true; }
+                    // The cursor is closed before returning on a live match too.
+                    if (CalIds[i].ToString() == eventid && deleted[i] == 0) { cursor.Close(); return true; }
                     cursor.MoveToNext();
                 }
 

@@ -11,6 +11,7 @@ namespace Android.Media
         MediaPlayer(int resource) { this.resource = resource; }
         public static MediaPlayer Create(Android.Content.Context context, int resid) => new MediaPlayer(resid);
         public void Start() => Stubs.Phone.Show($"♪ (sonido {resource:x})");
+        public void Release() { }
     }
 
     public class MediaMetadataRetriever
@@ -18,6 +19,7 @@ namespace Android.Media
         public void SetDataSource(string path, IDictionary<string, string> headers) { }
         // No decoder here, so no frame.
         public Android.Graphics.Bitmap GetFrameAtTime(long timeUs) => null;
+        public void Release() { }
     }
 }
 
@@ -28,5 +30,6 @@ namespace Android.Graphics
         public enum CompressFormat { Png }
         Bitmap() { }
         public bool Compress(CompressFormat format, int quality, Stream stream) => false;
+        public void Recycle() { }
     }
 }

@@ -42,13 +42,16 @@ public static class App
         while (PopupNavigation.Instance.PopupStack.Count > 0)
             await Do("back");
         // The app of the last start ends as its process would: its pages hear no more messages.
-        if (Application.Current is WelroTor.WelroTor last)
-            MessagingCenter.Unsubscribe<WelroTor.WelroTor, string>(last, "action");
+        foreach (var page in Pages(Application.Current?.MainPage))
+            MessagingCenter.Unsubscribe<WelroTor.WelroTor, string>(page, "action");
         if (signedOut)
             System.IO.File.Delete(Path.Combine(Stubs.Phone.DataFolder, "properties.xml"));
         await Task.Run(() => Android.App.Activity.Launch(typeof(WelroTor.Droid.MainActivity).Assembly));
         return Text = await Screen.Settle();
     }
+
+    static IEnumerable<Page> Pages(Page page) => page == null ? new Page[0]
+        : new[] { page }.Concat(((page as NavigationPage)?.Pages ?? (page as TabbedPage)?.Children ?? new List<Page>()).SelectMany(Pages));
 
     public static async Task<string> SignIn(string token)
     {

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using GoogleVisionBarCodeScanner;
+using System.Linq;
 using WelroTor;
+using Xamarin.Forms;
 
 // Job 12: QR attendance from the toolbar.
 public class QRTests
@@ -27,5 +29,14 @@ public class QRTests
         await App.Tap("qrcode");
         Assert.DoesNotContain("[cámara]", await App.Tap("Regresar"));
         Assert.Single(await App.Storage.GetAll<Attendance>(filters: new Dictionary<string, object> { { "UserId", user.ID } }));
+
+        // The start page's agenda has no token: the refresh that a scan asks of it loads nothing.
+        Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.Navigation.PushAsync(new StartPage(new List<UserToken> { user })));
+        await App.Do("show");
+        await App.Tap("Agenda");
+        var shown = App.Shown.Count;
+        Device.BeginInvokeOnMainThread(() => WelroTor.Services.QRService.ScanResult("QR-001"));
+        Assert.Contains(user.Name + ", gracias por asistir", await App.Do("show"));
+        Assert.DoesNotContain(App.Shown.Skip(shown), line => line.StartsWith("Error en la aplicación"));
     }
 }

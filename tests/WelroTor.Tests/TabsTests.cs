@@ -36,6 +36,15 @@ public class TabsTests
         await App.Tap("Panel de innovación");
         Assert.Contains("!! Lo sentimos: Solo se permiten 3 intentos", await App.Do("tap " + App.Number("toque", 1)));
         Assert.Equal(3, Assert.Single(await App.Storage.GetItemUserRating(user.ID, evento.ID)).Rate);
+
+        // The next attendee on this phone, with no rating on the server, gets a rating of their own.
+        var next = await App.SignInNew();
+        await App.Do("tab 2");
+        await App.Tap("Panel de innovación");
+        await App.Do("tap " + App.Number("toque", 2));
+        await App.Do("answer Si");
+        Assert.Equal(2, Assert.Single(await App.Storage.GetItemUserRating(next.ID, evento.ID)).Rate);
+        Assert.Equal(3, Assert.Single(await App.Storage.GetItemUserRating(user.ID, evento.ID)).Rate);
     }
 
     [Fact]
@@ -55,13 +64,15 @@ public class TabsTests
         await App.SignInNew();
         await App.Do("tab 4");
         await App.Tap("Inauguración");
+        await App.Do("back");
+        await App.Tap("Inauguración");
         await App.Tap(".png · ");
         Assert.Matches(@"imagen: \S+\.png 400×300", App.Text);
         Assert.Contains(".png 1000×1000", await App.Tap("Pantalla completa"));
         await App.Tap("Descargar");
         Assert.Contains("!! Descarga completada", await App.Do("answer Si"));
         Assert.NotEmpty(Directory.GetFiles(Path.Combine(Stubs.Phone.DataFolder, "sdcard", "Pictures"), "*.png", SearchOption.AllDirectories));
-        await App.Do("answer Cerrar");
+        Assert.DoesNotContain("!! Descarga completada", await App.Do("answer Cerrar"));
         await App.Tap("Compartir");
         Assert.Contains(App.Shown, line => line.StartsWith("Compartir"));
         Assert.DoesNotContain("Pantalla completa", await App.Tap("Regresar"));

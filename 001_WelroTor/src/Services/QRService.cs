@@ -38,8 +38,16 @@ namespace WelroTor.Services
             processing = true;
 
             // The flag is cleared when the task ends, whether it succeeded or threw, so one
-            // failure does not block later scans.
-            RegisterQR(code).ContinueWith((arg) => { processing = false; });
+            // failure does not block later scans; a failure is told to the user.
+            RegisterQR(code).ContinueWith((arg) => {
+                processing = false;
+                if (arg.IsFaulted)
+                    Device.BeginInvokeOnMainThread(async () => await PopupNavigation.Instance.PushAsync(new ConfirmationPage
+                    {
+                        Title = "Asistencia",
+                        Message = "No se pudo registrar la asistencia, por favor intente de nuevo."
+                    }));
+            });
         }
         public static async Task RegisterQR(string code)
         {

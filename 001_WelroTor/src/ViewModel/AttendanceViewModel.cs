@@ -47,6 +47,8 @@ namespace WelroTor.ViewModel
                 // Choosing an event filters the attendance already loaded by LoadEvent down to
                 // that event, counts at once, then starts the periodic recount.
                 SetValue(ref selectEvent, value);
+                if (selectEvent == null)
+                    return;
                 IsBusy = true;
 
                 LoadAttTokens();
@@ -100,8 +102,8 @@ namespace WelroTor.ViewModel
         {
             IsBusy = false;
             listEvent = new ObservableCollection<Event>();
-            // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread, so
-            // the counts are recomputed off the UI thread.
+            // System.Timers.Timer raises Elapsed on a thread-pool thread, so each tick recounts on
+            // the UI thread, where the bound counts and lists are changed.
             timer = new Timer(3000);
             timer.Elapsed += Timer_Elapsed;
             LoadEvent();
@@ -109,7 +111,7 @@ namespace WelroTor.ViewModel
 
         void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            OnCallBack();
+            Device.BeginInvokeOnMainThread(OnCallBack);
         }
 
         async void LoadEvent()
@@ -120,17 +122,21 @@ namespace WelroTor.ViewModel
 
                 var eventsWhiteQrCode = events.Where(e => !string.IsNullOrEmpty(e.QRCode));
 
-                // Not awaited: the attendance download runs alongside the user download below, and
-                // attendance and attTokens are filled whenever it finishes.
-                LoadAttendencesOr();
+                // The attendance download runs alongside the user download below; both end before
+                // the events are listed, so no event can be chosen before there is something to count.
+                var attendances = LoadAttendencesOr();
 
                 usersList = await GetListUser();
+                await attendances;
+                if (usersList == null)
+                    throw new InvalidOperationException("No se pudieron cargar los usuarios");
 
                 ListEvent = new ObservableCollection<Event>(eventsWhiteQrCode);
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                await Application.Current.MainPage.DisplayAlert("Informacion", "No se pudo cargar la asistencia, intente de nuevo mas tarde", "Ok");
             }
 
         }
@@ -144,12 +150,11 @@ namespace WelroTor.ViewModel
             eventId = selectEvent.ID;
         }
 
-        public async void LoadAttendencesOr()
+        public async Task LoadAttendencesOr()
         {
             attendeceList = await GetListAttendance();
-            // Replaces the per-event tokens with the user IDs from every event's attendance,
-            // because the list is not filtered by event here.
-            attTokens = attendeceList.Select(u => u.UserId).ToList();
+            // The user IDs present at the selected event, from the freshly downloaded attendance.
+            attTokens = attendeceList.Where(u => u.TodoItemId == eventId).Select(u => u.UserId).ToList();
         }
 
         async void CargarAttendance()
@@ -216,7 +221,8 @@ namespace WelroTor.ViewModel
 
         async Task<List<Attendance>> GetListAttendance()
         {
-            attendance = await TodoManager.GetAll<Attendance>(5000);
+            // A failed download keeps the attendance already loaded; with none, GroupBy throws.
+            attendance = await TodoManager.GetAll<Attendance>(5000) ?? attendance;
 
             // Keeps one record per user and event pair, so repeated check-ins count once; for
             // example, two records for user A at event 1 become one.
@@ -252,6 +258,17 @@ namespace WelroTor.ViewModel
             LoadAttTokens();
             LoadAttendencesOr();
             GetCountAttendes();
+        }
+
+        /// <summary>
+        /// The recount runs only while the attendance page is shown with an event chosen.
+        /// </summary>
+        public void StopRecount() => timer.Stop();
+
+        public void StartRecount()
+        {
+            if (selectEvent != null)
+                timer.Start();
         }
 
     }

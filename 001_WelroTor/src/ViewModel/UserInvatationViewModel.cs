@@ -57,10 +57,11 @@ namespace WelroTor.ViewModel
                         AttendanceDate = DateTime.Now
                     };
                     var result = await WelroTor.TodoManager.Save(attendance);
-                    // On a null result it returns early, so IsVisible stays false and IsBusy stays
-                    // true.
+                    // On a null result the button comes back, so the user can try again.
                     if (result == null)
                     {
+                        IsVisible = true;
+                        IsBusy = false;
                         await Application.Current.MainPage.DisplayAlert("Ocurrio un problema, por favor intente mas tarde", "", "OK");
                         return;
                     }
@@ -74,8 +75,10 @@ namespace WelroTor.ViewModel
             }
             catch (Exception e)
             {
-                // Exceptions are only written to the console, and the busy state is not reset.
                 Console.Out.WriteLine(e.Message);
+                IsVisible = true;
+                IsBusy = false;
+                await Application.Current.MainPage.DisplayAlert("Ocurrio un problema, por favor intente mas tarde", "", "OK");
             }
         }
     }

@@ -68,9 +68,9 @@ namespace WelroTor.Droid.DownloadPhoto
         /// </summary>
         public ImageSource GenerateThumbImage(string url, long usecond)
         {
+            MediaMetadataRetriever retriever = new MediaMetadataRetriever();
             try
             {
-                MediaMetadataRetriever retriever = new MediaMetadataRetriever();
                 retriever.SetDataSource(url, new Dictionary<string, string>());
                 Bitmap image = retriever.GetFrameAtTime(usecond);
                 if (image != null)
@@ -78,6 +78,7 @@ namespace WelroTor.Droid.DownloadPhoto
                     MemoryStream ms = new MemoryStream();
                     // Quality 0 is ignored for PNG, which is lossless.
                     image.Compress(Bitmap.CompressFormat.Png, 0, ms);
+                    image.Recycle();
                     byte[] bitmapData;
                     bitmapData = ms.ToArray();
                     // Each stream request gets a new MemoryStream over the same bytes, so the
@@ -89,6 +90,10 @@ namespace WelroTor.Droid.DownloadPhoto
             catch (Exception e)
             {
                 e.ToString();
+            }
+            finally
+            {
+                retriever.Release();
             }
             return null;
         }

@@ -15,8 +15,9 @@ namespace WelroTor.Droid.Implementations
 
         public bool PlayBeep()
         {
-            // Each call creates a new player and replaces the field, so earlier players are no
-            // longer referenced here.
+            // Each call creates a new player and replaces the field, so the earlier player is
+            // released first.
+            _mediaPlayer?.Release();
             _mediaPlayer = MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.beep);
             _mediaPlayer.Start();
             return true;

@@ -14,5 +14,17 @@ namespace WelroTor.View.AdminView
             // This also creates the AttendanceViewModel that the XAML sets as BindingContext.
             InitializeComponent();
         }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((AttendanceViewModel)BindingContext).StartRecount();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            ((AttendanceViewModel)BindingContext).StopRecount();
+        }
     }
 }
