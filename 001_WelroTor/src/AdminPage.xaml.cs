@@ -138,16 +138,16 @@ namespace WelroTor
                 networkConnection.CheckNetworkConnection();
                 networkStatus = networkConnection.IsConnected;
 
-                var p = new AdminEventDetail(e.SelectedItem as Event);
+                var detailPage = new AdminEventDetail(e.SelectedItem as Event);
 
 
                 if ("iOS" == Xamarin.Forms.Device.RuntimePlatform)
                 {
-                    await Navigation.PushAsync(p);
+                    await Navigation.PushAsync(detailPage);
                 }
                 else
                 {
-                    await Navigation.PushAsync(p, false);
+                    await Navigation.PushAsync(detailPage, false);
                 }
             }
             // Clearing the selection raises ItemSelected again with a null item. The null check

@@ -11,7 +11,7 @@ namespace WelroTor
 		Event Evento;
 		UserToken Token;
 		int starvalue;
-		ItemUserRating ListUsertoken, userRating;
+		ItemUserRating storedRating, userRating;
 		INetworkConnection networkConnection;
 		bool networkStatus;
 		DateTime date;
@@ -172,24 +172,24 @@ namespace WelroTor
 					ct.ThrowIfCancellationRequested();
 				try
 				{
-					foreach (ItemUserRating list in await TodoManager.GetItemUserRating(Token.ID, Evento.ID))
+					foreach (ItemUserRating rating in await TodoManager.GetItemUserRating(Token.ID, Evento.ID))
 					{
-						ListUsertoken = list;
+						storedRating = rating;
 					}
-					// The first call leaves ListUsertoken unset only when it returned no items, so
+					// The first call leaves storedRating unset only when it returned no items, so
 					// this second call may find none either.
-					if (ListUsertoken == null)
+					if (storedRating == null)
 					{
-						var ListUsertokens = await TodoManager.GetItemUserRating(Token.ID, Evento.ID);
-						ListUsertoken = ListUsertokens?.FirstOrDefault();
+						var ratings = await TodoManager.GetItemUserRating(Token.ID, Evento.ID);
+						storedRating = ratings?.FirstOrDefault();
 					}
-					if (ListUsertoken != null)
+					if (storedRating != null)
 					{
 
 						// Only ratings already marked Rated change the view; an unrated record
 						// leaves the stars as the constructor set them.
-						if (ListUsertoken.Rated) { 
-							starvalue = ListUsertoken.Rate;
+						if (storedRating.Rated) { 
+							starvalue = storedRating.Rate;
 
 							// A positive stored rate on a started, star-enabled session is shown
 							// as the current selection and marks the page as rated for
@@ -205,7 +205,7 @@ namespace WelroTor
 							}
 							else
 							{
-								SelectedStar.UserRating = ListUsertoken;
+								SelectedStar.UserRating = storedRating;
 
 								// A negative rate is the declined state written by Apply (-1); the
 								// button and stars stay visible but are disabled.

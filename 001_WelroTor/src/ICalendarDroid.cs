@@ -7,7 +7,7 @@ namespace WelroTor
     /// </summary>
     public interface ICalendarDroid
     {
-        System.Threading.Tasks.Task<bool> CreateCalendar(Event pru);
+        System.Threading.Tasks.Task<bool> CreateCalendar(Event evento);
         bool isOncalendar(string eventid);
        
     }

@@ -8,7 +8,7 @@ namespace WelroTor
     /// </summary>
     public interface ICalendarIOS
     {
-        Task<bool> CreateCalendar(Event pru);
+        Task<bool> CreateCalendar(Event evento);
         bool isOncalendar(string eventid);
     }
 }

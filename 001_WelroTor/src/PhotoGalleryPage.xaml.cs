@@ -171,7 +171,7 @@ namespace WelroTor
             if (file != null)
             {
                 // The file name is taken as the text after the last '/' of the picked path.
-                var tmp = file.Path.Split('/');
+                var pathParts = file.Path.Split('/');
                 fileData = Utils.ImageUtils.ReadFully(file.GetStream());
                 proposedMedia = new Model.ProposedMedia
                 {
@@ -179,7 +179,7 @@ namespace WelroTor
                     Type = type,
                     HostedEventId = Application.Current.Properties["HostedEventId"].ToString(),
                     UserId = Application.Current.Properties["UserId"].ToString(),
-                    FileName = tmp.LastOrDefault()
+                    FileName = pathParts.LastOrDefault()
                 };
                 // A null response is treated as a failed upload.
                 var resp =  await TodoManager.savePhoto(proposedMedia);

@@ -12,25 +12,25 @@ namespace WelroTor
 
 		}
 
-		public RatedPage(List<ItemUserRating> ListUsertoken, Event even)
+		public RatedPage(List<ItemUserRating> ratings, Event evento)
 		{
 			InitializeComponent();
 
 			this.Title = "Agenda";
 
 
-			EventTitle.Text = even.Name;
+			EventTitle.Text = evento.Name;
 
             // Day name and day number, then the month name, all taken from the current culture.
-            EventDate.Text =  even.Date.ToString("dddd d") + " de " + even.Date.ToString("MMMM");
+            EventDate.Text =  evento.Date.ToString("dddd d") + " de " + evento.Date.ToString("MMMM");
 
             // "hh" is the 12-hour clock with a leading zero, so 14:05 shows as "02:05 PM" in
             // English.
-            EventTime.Text = even.Date.ToString("hh:mm tt");
+            EventTime.Text = evento.Date.ToString("hh:mm tt");
 
 			// Only the first rating is read, so an empty list throws here. A Rate outside 0 to 5
 			// falls to default and leaves the stars as the XAML declares them.
-			switch (ListUsertoken[0].Rate)
+			switch (ratings[0].Rate)
 			{
 				// Each star has a blank and a selected view. Positions up to Rate show the
 				// selected one and the rest show the blank one, so exactly one of each pair is

@@ -12,24 +12,24 @@ namespace WelroTor
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The direct cast throws if value is null or not a boxed int.
-            var evento = (int)value;
-            if (evento == 1)
+            var stars = (int)value;
+            if (stars == 1)
             {
                 return "Disappointed!";
             }
-            else if (evento == 2)
+            else if (stars == 2)
             {
                 return "Not a fan!";
             }
-            else if (evento == 3)
+            else if (stars == 3)
             {
                 return "It's Ok!";
             }
-            else if (evento == 4)
+            else if (stars == 4)
             {
                 return "Like it!";
             }
-            else if (evento == 5)
+            else if (stars == 5)
             {
                 return "Love it!";
             }

@@ -77,12 +77,12 @@ namespace WelroTor
 			// On iOS each tab gets an icon; the other branch adds the same pages without icons.
 			if (Device.RuntimePlatform == "iOS")
 			{
-				var tp1 = new TodoListPage(usertoken[0], "Agenda", false)
+				var agendaPage = new TodoListPage(usertoken[0], "Agenda", false)
 				{
 					Icon = "agenda.png"
 
 				};
-				var trPage = new TodoListPage(usertoken[0], "Evaluaciones", true)
+				var evaluationsPage = new TodoListPage(usertoken[0], "Evaluaciones", true)
 				{
 					Icon = "agenda.png"
 
@@ -109,8 +109,8 @@ namespace WelroTor
 
 				// Tab order is Agenda, Evaluaciones, messages, photos, files, comments, then admin
 				// last when present.
-				Children.Add(tp1);
-				Children.Add(trPage);
+				Children.Add(agendaPage);
+				Children.Add(evaluationsPage);
 				Children.Add(messages);
 				Children.Add(photo);
 				Children.Add(galeria);
@@ -137,15 +137,15 @@ namespace WelroTor
 				// Runs without await; the constructor continues while the alert may still be
 				// pending.
 				CheckConnection();
-				var tp1 = new TodoListPage(usertoken[0], "Agenda", false);
-				var trPage = new TodoListPage(usertoken[0], "Evaluaciones", true);
-				var t4Page = new MessagePage(Database);
+				var agendaPage = new TodoListPage(usertoken[0], "Agenda", false);
+				var evaluationsPage = new TodoListPage(usertoken[0], "Evaluaciones", true);
+				var messages = new MessagePage(Database);
 				var photo = new PhotoGalleryPage();
 				var biblioteca = new FilesPage();
 
-				Children.Add(tp1);
-				Children.Add(trPage);
-				Children.Add(t4Page);
+				Children.Add(agendaPage);
+				Children.Add(evaluationsPage);
+				Children.Add(messages);
 				Children.Add(photo);
 				Children.Add(biblioteca);
 				Children.Add(new CommentsPage());

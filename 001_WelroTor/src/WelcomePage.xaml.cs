@@ -120,8 +120,8 @@ namespace WelroTor
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            FilesPage _controlPage = new FilesPage(false) { Title = "WelroTor: Material" };
-                            Navigation.PushAsync(_controlPage, true);
+                            FilesPage filesPage = new FilesPage(false) { Title = "WelroTor: Material" };
+                            Navigation.PushAsync(filesPage, true);
                         });
                     }
                     else
@@ -193,8 +193,8 @@ namespace WelroTor
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                FilesPage _controlPage = new FilesPage(false) { Title = "WelroTor: Material" };
-                                Navigation.PushAsync(_controlPage, true);
+                                FilesPage filesPage = new FilesPage(false) { Title = "WelroTor: Material" };
+                                Navigation.PushAsync(filesPage, true);
                             });
                         }
                         else

@@ -30,16 +30,16 @@ namespace WelroTor.Droid
 
         public static Reminder Default => todoServiceInstance;
 
-        async Task<bool> ICalendarDroid.CreateCalendar(global::WelroTor.Event pru)
+        async Task<bool> ICalendarDroid.CreateCalendar(Event evento)
         {
             ContentValues eventvalue = new ContentValues();
             eventvalue.Put("calendar_id", calId);
-            eventvalue.Put("title", pru.Name);
-            eventvalue.Put("description", pru.Notes);
+            eventvalue.Put("title", evento.Name);
+            eventvalue.Put("description", evento.Notes);
             // Month is passed 1-based; GetDateTimeMS converts it to the 0-based month Java's
             // Calendar expects.
-            eventvalue.Put("dtstart", GetDateTimeMS(pru.Date.Year,pru.Date.Month,pru.Date.Day,pru.Date.Hour,pru.Date.Minute));
-            eventvalue.Put("dtend", GetDateTimeMS(pru.EndDate.Year, pru.EndDate.Month, pru.EndDate.Day, pru.EndDate.Hour, pru.EndDate.Minute));
+            eventvalue.Put("dtstart", GetDateTimeMS(evento.Date.Year,evento.Date.Month,evento.Date.Day,evento.Date.Hour,evento.Date.Minute));
+            eventvalue.Put("dtend", GetDateTimeMS(evento.EndDate.Year, evento.EndDate.Month, evento.EndDate.Day, evento.EndDate.Hour, evento.EndDate.Minute));
             eventvalue.Put("eventTimezone", System.TimeZone.CurrentTimeZone.StandardName);
             eventvalue.Put("eventEndTimezone", System.TimeZone.CurrentTimeZone.StandardName);
             eventvalue.Put("hasAlarm", 1);

@@ -120,7 +120,7 @@ namespace WelroTor.ViewModel
             {
                 var events = await TodoManager.GetTasksAsync();
 
-                var eventsWhiteQrCode = events.Where(e => !string.IsNullOrEmpty(e.QRCode));
+                var eventsWithQrCode = events.Where(e => !string.IsNullOrEmpty(e.QRCode));
 
                 // The attendance download runs alongside the user download below; both end before
                 // the events are listed, so no event can be chosen before there is something to count.
@@ -131,7 +131,7 @@ namespace WelroTor.ViewModel
                 if (usersList == null)
                     throw new InvalidOperationException("No se pudieron cargar los usuarios");
 
-                ListEvent = new ObservableCollection<Event>(eventsWhiteQrCode);
+                ListEvent = new ObservableCollection<Event>(eventsWithQrCode);
             }
             catch (Exception e)
             {

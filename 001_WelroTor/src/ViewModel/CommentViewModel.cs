@@ -17,10 +17,10 @@ namespace WelroTor.ViewModel
         Event _event;
         public ICommand SendCommentCommnad => new RelayCommand(SendCommnad);
         public ICommand CancelarCommentCommnad => new RelayCommand(CancelarCommnad);
-        public CommentViewModel(UserToken userToken, Event events)
+        public CommentViewModel(UserToken userToken, Event evento)
         {
             _userToken = userToken;
-            _event = events;
+            _event = evento;
         }
 
         async void SendCommnad()
