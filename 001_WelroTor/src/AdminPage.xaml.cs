@@ -70,7 +70,7 @@ namespace WelroTor
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
-            if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 Navigation.PopAsync(true);
             }
@@ -141,7 +141,7 @@ namespace WelroTor
                 var detailPage = new AdminEventDetail(e.SelectedItem as Event);
 
 
-                if ("iOS" == Xamarin.Forms.Device.RuntimePlatform)
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     await Navigation.PushAsync(detailPage);
                 }

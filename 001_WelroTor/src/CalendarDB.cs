@@ -33,7 +33,7 @@ namespace WelroTor
 			if (connection != null)
 			{
 				// CreateTable leaves an existing table and its rows in place.
-				connection?.CreateTable<CalendarEvent>();
+				connection.CreateTable<CalendarEvent>();
 			}
 		}
 

@@ -68,32 +68,30 @@ namespace WelroTor
         calendarBtn.TextColor = Color.White;
       }
 
-      string DayOfWeek = "";
+      string weekday = "";
       string Month = "";
-      // DayOfWeek counts from 0 for Sunday, so case 0 is Domingo.
-      int weekday = (int)evento.Date.DayOfWeek;
-      switch (weekday)
+      switch (evento.Date.DayOfWeek)
       {
-        case 0:
-          DayOfWeek = "Domingo";
+        case DayOfWeek.Sunday:
+          weekday = "Domingo";
           break;
-        case 1:
-          DayOfWeek = "Lunes";
+        case DayOfWeek.Monday:
+          weekday = "Lunes";
           break;
-        case 2:
-          DayOfWeek = "Martes";
+        case DayOfWeek.Tuesday:
+          weekday = "Martes";
           break;
-        case 3:
-          DayOfWeek = "Miercoles";
+        case DayOfWeek.Wednesday:
+          weekday = "Miercoles";
           break;
-        case 4:
-          DayOfWeek = "Jueves";
+        case DayOfWeek.Thursday:
+          weekday = "Jueves";
           break;
-        case 5:
-          DayOfWeek = "Viernes";
+        case DayOfWeek.Friday:
+          weekday = "Viernes";
           break;
-        case 6:
-          DayOfWeek = "Sabado";
+        case DayOfWeek.Saturday:
+          weekday = "Sabado";
           break;
       }
       switch (evento.Date.Month)
@@ -138,9 +136,9 @@ namespace WelroTor
       // The first of the month reads "1 ero", e.g. "Lunes 1 ero de Mayo"; other days read "Martes
       // 14 de Mayo".
       if (evento.Date.Day == 1) {
-        EventDate.Text = DayOfWeek + " 1 ero de " + Month;
+        EventDate.Text = weekday + " 1 ero de " + Month;
       } else {
-        EventDate.Text = DayOfWeek + " " + evento.Date.Day + " de " + Month;
+        EventDate.Text = weekday + " " + evento.Date.Day + " de " + Month;
       }
 
       // Uses the current culture for the AM/PM marker, not a fixed Spanish one.
@@ -155,8 +153,8 @@ namespace WelroTor
     {
       EventLocation eventLocation = null;
 
-      var location = EventDatabase.Get<EventLocation>(null);
-      eventLocation = location.FirstOrDefault(w => w.ID == Evento.Location);
+      var locations = EventDatabase.Get<EventLocation>(null);
+      eventLocation = locations.FirstOrDefault(w => w.ID == Evento.Location);
       if (eventLocation != null)
       {
         Device.BeginInvokeOnMainThread(() =>

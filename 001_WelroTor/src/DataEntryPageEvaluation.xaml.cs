@@ -303,7 +303,6 @@ namespace WelroTor
 				return false;
 			if (Application.Current.Properties.ContainsKey(id))
 			{
-				ParseConfiguration.Values.TryGetValue(Constants.ratingsConfigKey, out object trials);
 				// This assumes the value under the session ID is an int: the count that save writes.
 				if ((int)Application.Current.Properties[id] >= GetTrials())
 				{

@@ -60,7 +60,7 @@ namespace WelroTor
         /// The alert text reads the "HostedEventName" application property, so that key must be set
         /// before any download finishes.
         /// </summary>
-        private void OnFileDownloaded(object sender, DownLoadPhoto.Interface.DownloadEventArgs e)
+        private void OnFileDownloaded(object sender, DownloadEventArgs e)
         {
             if (e.FileSaved)
 

@@ -39,9 +39,7 @@ namespace WelroTor
                 if (networkStatus)
                 {
                     //Update User
-                    List<UserToken> result = await TodoManager.GetUserToken(Application.Current.Properties["UserToken"].ToString());
-
-                    ListUsertoken = result;
+                    ListUsertoken = await TodoManager.GetUserToken(Application.Current.Properties["UserToken"].ToString());
                     // The event lookup needs the HostedEventId of the refreshed user, so the user
                     // must be fetched first.
                     usertoken = ListUsertoken[0];

@@ -90,7 +90,7 @@ namespace WelroTor
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         // Only messages created on today's local date are listed, newest first.
-                        listview.ItemsSource = result?.Where(w => w.CreatedOn.Date == System.DateTime.Now.Date)
+                        listview.ItemsSource = result.Where(w => w.CreatedOn.Date == DateTime.Now.Date)
                                 .OrderByDescending(o => o.CreatedOn);
                     });
                 }

@@ -60,8 +60,7 @@ namespace WelroTor
 			}
 			// Clearing the selection runs even when the alert is cancelled, so tapping the same
 			// row again fires the handler.
-			ListView lView = (sender as ListView);
-			lView.SelectedItem = null;
+			(sender as ListView).SelectedItem = null;
 		}
 
 		protected async override void OnAppearing()

@@ -21,7 +21,6 @@ namespace WelroTor
 				return database;
 			}
 		}
-		int hostedEventId;
 
 		public static EventDatabase eventDatabase;
 
@@ -49,8 +48,6 @@ namespace WelroTor
 
 		public TabPage(List<UserToken> usertoken)
 		{
-			hostedEventId = hostedEventId;
-
 			var activity = new ActivityIndicator
 			{
 				IsRunning = true,
@@ -75,7 +72,7 @@ namespace WelroTor
 			}
 
 			// On iOS each tab gets an icon; the other branch adds the same pages without icons.
-			if (Device.RuntimePlatform == "iOS")
+			if (Device.RuntimePlatform == Device.iOS)
 			{
 				var agendaPage = new TodoListPage(usertoken[0], "Agenda", false)
 				{

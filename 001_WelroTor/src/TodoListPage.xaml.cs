@@ -148,7 +148,7 @@ namespace WelroTor
                 var list = await TodoManager.GetTasksAsync(Token.HostedEventId);
                 // Reads "HostedEventId" and "UserId" from Application.Current.Properties; both
                 // keys must already be set.
-                var assistances = await TodoManager.GetAll<Attendance>(5000, Xamarin.Forms.Application.Current.Properties["HostedEventId"].ToString(), new Dictionary<string, object> { { "UserId", Xamarin.Forms.Application.Current.Properties["UserId"].ToString() } });
+                var assistances = await TodoManager.GetAll<Attendance>(5000, Application.Current.Properties["HostedEventId"].ToString(), new Dictionary<string, object> { { "UserId", Application.Current.Properties["UserId"].ToString() } });
                 if (assistances != null)
                 {
                     // The local attendance table is replaced only when the server returned a list.

@@ -71,14 +71,13 @@ namespace WelroTor.Droid
             
             try
             {
-                Android.Net.Uri reminder = Forms.Context.ContentResolver.Insert(Reminders.ContentUri, reminders);
+                Forms.Context.ContentResolver.Insert(Reminders.ContentUri, reminders);
             }
             catch (System.Exception e)
             {
                 Console.WriteLine("Could not set alarm: {0}", e.Message);
             }
 
-            var ab = eventUri.LastPathSegment;
             return true;
         }
 

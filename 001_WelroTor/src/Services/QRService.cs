@@ -62,7 +62,7 @@ namespace WelroTor.Services
             Console.WriteLine($"{codeEvent?.Name} {attendance?.TodoItemId} {Name}");
             if (attendance != null)
             {
-                Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                  {
                      await PopupNavigation.Instance.PushAsync(new ConfirmationPage
                      {

@@ -30,7 +30,7 @@ namespace WelroTor.ViewModel
         /// Resolved once, when the view model is built; the platform project has to register an
         /// IDownloader before this popup opens.
         /// </summary>
-        private DownLoadPhoto.Interface.IDownloader downloader = DependencyService.Get<DownLoadPhoto.Interface.IDownloader>();
+        private IDownloader downloader = DependencyService.Get<IDownloader>();
 
 
         public int HeigthVideo{

@@ -47,8 +47,8 @@ namespace WelroTor.Droid.DownloadPhoto
             {
                 // Removing before adding keeps Completed attached exactly once across repeated
                 // calls on the shared WebClient.
-                webClient.DownloadFileCompleted -= new System.ComponentModel.AsyncCompletedEventHandler(Completed);
-                webClient.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(Completed);
+                webClient.DownloadFileCompleted -= Completed;
+                webClient.DownloadFileCompleted += Completed;
                 string fullPath = LocalPath.Combine(path, LocalPath.GetFileName(url));
                 webClient.DownloadFileAsync(new Uri(url), fullPath);
             }
