@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using WelroTor;
 
-// Jobs 13 to 16: the admin tab.
+// The admin tab: rating results, reminders, comment reports and attendance.
 public class AdminTests
 {
     [Fact]

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using WelroTor;
 
-// Job 3: loading; job 4: the agenda; job 5: an event's detail; job 17: the agenda item editor.
+// Loading, the agenda, an event's detail and the agenda item editor.
 public class AgendaTests
 {
     [Fact]

@@ -5,7 +5,7 @@ using System.Linq;
 using WelroTor;
 using Xamarin.Forms;
 
-// Job 12: QR attendance from the toolbar.
+// QR attendance from the toolbar.
 public class QRTests
 {
     [Fact]

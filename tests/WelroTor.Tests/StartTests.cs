@@ -7,7 +7,7 @@ using Plugin.FirebasePushNotification;
 using WelroTor;
 using WelroTor.Model;
 
-// Job 1: the start; job 2: the sign in.
+// The start and the sign in.
 public class StartTests
 {
     [Fact]

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using WelroTor;
 using WelroTor.Model;
 
-// Jobs 6 to 11: the evaluations, messages, photos, upload, materials and comments tabs.
+// The evaluations, messages, photos (with an upload), materials and comments tabs.
 public class TabsTests
 {
     [Fact]
